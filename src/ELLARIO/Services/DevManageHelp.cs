@@ -1,6 +1,5 @@
 using ELLARIO.Domain.Entities;
 using ELLARIO.Domain.ViewModels;
-using ELLARIO.Log4Net;
 using ELLARIO.Services.Cache;
 using Newtonsoft.Json;
 using System;

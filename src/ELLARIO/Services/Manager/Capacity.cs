@@ -8,7 +8,6 @@ using System.Web;
 using ELLARIO.Domain;
 using ELLARIO.Domain.Entities;
 using ELLARIO.Domain.ViewModels;
-using ELLARIO.Log4NetManager;
 using ELLARIO.Services.DBUtility.Custom;
 using ELLARIO.Services.Enums;
 using ELLARIO.Services.Extensions;

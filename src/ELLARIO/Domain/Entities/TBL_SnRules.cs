@@ -1,0 +1,10 @@
+namespace ELLARIO.Domain.Entities
+{
+    /// <summary>
+    /// SN规则
+    /// </summary>
+    public class TBL_SnRules
+    {
+        public int ID { get; set; }
+    }
+}
