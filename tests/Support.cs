@@ -125,9 +125,9 @@ namespace ELLARIO.Tests
         }
 
         /// <summary>
-        /// A user logged in through UserLoginHelper who has selected the customer database.
+        /// A user logged in through UserLoginHelper who has selected the customer database, unless told not to.
         /// </summary>
-        public static int LoginWithCustomerDatabase(string userName = "operator")
+        public static int LoginWithCustomerDatabase(bool select = true, string userName = "operator")
         {
             Reset();
             Insert(Manage, "INSERT INTO TBL_UTS_Manage_User (UserName, Password, IsValid, IsAdmin, CreateTime) VALUES (@0, @1, 1, 0, NOW())",
@@ -135,7 +135,8 @@ namespace ELLARIO.Tests
             int databaseID = Insert(Manage, "INSERT INTO TBL_UTS_Manage_DBList (DatabaseName, DatabaseUser, DatabasePassword) VALUES ('uts_customer', 'ellario', 'ellario_pw')");
             Request();
             Assert.NotNull(UserLoginHelper.GetUserLoginBy(userName, "secret"));
-            CacheHelp.GetUserOperation(userName, databaseID);
+            if (select)
+                CacheHelp.GetUserOperation(userName, databaseID);
             return databaseID;
         }
     }

@@ -108,9 +108,9 @@ namespace ELLARIO.Services.Manager
                 // Restart at the first row for every date column.
                 rowIndex = 0;
                 //数据
-                foreach (var itemStation in outStationGroup)
+                foreach (var itemStation in stationList)
                 {
-                    item2 = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.Key);
+                    item2 = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.StationID);
                     // An empty string marks a date with no plan for this station.
                     dt.Rows[rowIndex][columnName] = item2 == null ? "" : item2.ObjectiveYield.ToString();
                     rowIndex++;
