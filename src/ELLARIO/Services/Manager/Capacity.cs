@@ -292,7 +292,7 @@ namespace ELLARIO.Services.Manager
                 }
                 else
                 {
-                    strwhere += string.Format("TO_DAYS('{0}')=TO_DAYS(StartTime)", E_Date);
+                    strwhere += string.Format("TO_DAYS('{0}')=TO_DAYS(StartTime)", reqModel.EndDate.Value.ToString("yyyy-MM-dd 00:00:00"));
                 }
                 //获取连接串
                 string connectionString = Users.GerOnUserCofin();
@@ -667,7 +667,7 @@ namespace ELLARIO.Services.Manager
                 }
                 else if (reqModel.EndDate != null)
                 {
-                    whereList.Add(string.Format("TO_DAYS('{0}')=TO_DAYS(StartTime)", E_Date));
+                    whereList.Add(string.Format("TO_DAYS('{0}')=TO_DAYS(StartTime)", reqModel.EndDate.Value.ToString("yyyy-MM-dd 00:00:00")));
                 }
                 string sqlWhere = "";
                 if (whereList.Count > 0)
@@ -812,8 +812,8 @@ namespace ELLARIO.Services.Manager
                         nRow4["数据"] = "FALL";
 
                         sql = "select DUT_SN,TestResult,StartTime from `" + TestLogTbName + "` Where OrderID=" + oid;
-                        sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') >='{0}')", startTime.ToString("yyyy-MM-dd hh:mm:ss"));
-                        sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') <='{0}')", endTime.ToString("yyyy-MM-dd hh:mm:ss"));
+                        sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') >='{0}')", startTime.ToString("yyyy-MM-dd 00:00:00"));
+                        sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') <='{0}')", endTime.ToString("yyyy-MM-dd 23:59:59"));
                         sql += ";";
                         comm3 = new MySqlDataAdapter(sql.ToString(), conn);
                         comm3.Fill(ds, "ds");
