@@ -289,7 +289,7 @@ namespace ELLARIO.Services.Manager
                         drSubTotal["数量"] = "累计";
 
                         tableName = string.Format(TestLogTbName, item.ProjectID, item.StationID);
-                        sql = "select {0},DATE_FORMAT({0},'%Y%m%d') DAYS,COUNT(*) Total from `" + tableName + "` Where TestResult=1";
+                        sql = "select {0} StartTime,DATE_FORMAT({0},'%Y%m%d') DAYS,COUNT(*) Total from `" + tableName + "` Where TestResult=1";
 
                         // Outside order mode, counts cover every order logged at the station.
                         if (reqModel.IsOrder)
