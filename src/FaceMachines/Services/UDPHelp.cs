@@ -9,6 +9,7 @@ namespace FaceMachines.Services
     using ELLARIO.Services.Manager;
     using System.Linq;
     using ELLARIO.Services;
+    using ELLARIO.Services.Tool;
 
     public class UDPHelp
     {
@@ -22,7 +23,7 @@ namespace FaceMachines.Services
         /// </summary>
         public static void StartReceive()
         {//创建本地Ip和端口
-            localIpep = new IPEndPoint(IPAddress.Any, 5920);
+            localIpep = new IPEndPoint(IPAddress.Parse(ConfigHelper.GetConfigString("UDPListenIP") ?? "0.0.0.0"), 5920);
            
             IPGlobalProperties ipProperties = IPGlobalProperties.GetIPGlobalProperties();
             //获取系统中活动的UDP监听器

@@ -47,7 +47,7 @@ namespace FaceMachines.Services
                         while (true)
                         {
                             //开始接收数据  
-                            Socket clientSocket = serverSocket.Accept();
+                            Socket clientSocket = serverSocket;
                             IPEndPoint RemotePoint = new IPEndPoint(IPAddress.Any, 0);
                             EndPoint Remote = (EndPoint)(RemotePoint);
                             byte[] data = new byte[256];
@@ -57,10 +57,7 @@ namespace FaceMachines.Services
                             string receStr = BitConverter.ToString(data, 0, len);
                             byte[] backData = UdpMsgHandle_New(data, len, Remote);
                             //响应
-                            clientSocket.Send(backData, len, SocketFlags.None);
-                            //关闭连接  
-                            if (clientSocket != null)
-                                clientSocket.Close();
+                            clientSocket.SendTo(backData, len, SocketFlags.None, Remote);
                             Logs.WriteTimingUDPLog("UDP接收-IP:" + Remote + ",数据包:" + receStr);
                         }
                     }
