@@ -8,7 +8,10 @@ need=()
 command -v mono >/dev/null || need+=(mono-complete)
 command -v mysqld >/dev/null || need+=(mariadb-server)
 command -v redis-server >/dev/null || need+=(redis-server)
-[ -n "${WITH_XSP:-}" ] && ! command -v xsp4 >/dev/null && need+=(mono-xsp4)
+if [ -n "${WITH_WEB:-}" ]; then
+  command -v fastcgi-mono-server4 >/dev/null || need+=(mono-fastcgi-server4)
+  command -v nginx >/dev/null || need+=(nginx-light)
+fi
 if [ ${#need[@]} -gt 0 ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${need[@]}" >/dev/null
