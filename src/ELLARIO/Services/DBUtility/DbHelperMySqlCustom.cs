@@ -22,7 +22,7 @@ namespace ELLARIO.Services.DBUtility
             return obj != null && int.Parse(obj.ToString()) > 0;
         }
 
-        public static object GetSingle(string SQLString, params MySqlParameter[] cmdParms)
+        private static object GetSingle(string SQLString, params MySqlParameter[] cmdParms)
         {
             using (MySqlConnection connection = new MySqlConnection(Users.GerOnUserCofin()))
             using (MySqlCommand cmd = PrepareCommand(connection, SQLString, cmdParms))
