@@ -84,7 +84,7 @@ namespace MySql.Data.MySqlClient
                         var limit = (DbLimitExpression)e;
                         var sort = limit.Argument as DbSortExpression;
                         string select = sort != null
-                            ? "SELECT * FROM " + From(sort.Input) + OrderBy(sort.SortOrder)
+                            ? Sql(sort)
                             : "SELECT * FROM (" + Sql(limit.Argument) + ") AS " + Quote("Limit" + aliases.Count);
                         return select + " LIMIT " + Sql(limit.Limit);
                     }
