@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using ELLARIO.Domain.Entities;
 using Xunit;
 
 namespace ELLARIO.Tests
@@ -85,6 +86,19 @@ namespace ELLARIO.Tests
             var padded = rows.Where(r => r.Id == 1).ToListAndAddEmpty();
             Assert.Equal((2, 0), (padded.Count, padded[1].Id));
             Assert.Equal(4, Rows.ToListAndAddEmpty().Count);
+        }
+
+        [Fact]
+        public void StringFiltersRunOnTheManagementDatabase()
+        {
+            Support.Reset();
+            foreach (var name in new[] { "inspector", "spectator", "operator" })
+                Support.Insert(Support.Manage, "INSERT INTO TBL_UTS_Manage_User (UserName, Password, IsValid, IsAdmin, CreateTime) VALUES (@0, 'x', 1, 0, NOW())", name);
+            var users = new Uts_ManageEntities().TBL_UTS_Manage_User;
+
+            Assert.Equal(new[] { "inspector", "spectator" }, users.WhereDynamic(new NameValueCollection { { "UserName", "%spec%" } }).Select(u => u.UserName).ToArray());
+            Assert.Equal(new[] { "inspector" }, users.WhereDynamic(new NameValueCollection { { "UserName", "%ector" } }).Select(u => u.UserName).ToArray());
+            Assert.Equal(new[] { "inspector" }, users.LikeQueryable("insp%", "UserName").Select(u => u.UserName).ToArray());
         }
     }
 }

@@ -147,6 +147,7 @@ namespace MySql.Data.MySqlClient
         {
             { "Trim", "TRIM" }, { "LTrim", "LTRIM" }, { "RTrim", "RTRIM" },
             { "ToUpper", "UPPER" }, { "ToLower", "LOWER" }, { "Length", "CHAR_LENGTH" },
+            { "IndexOf", "LOCATE" }, { "Reverse", "REVERSE" },
             { "Count", "COUNT" }, { "BigCount", "COUNT" }, { "Sum", "SUM" }, { "Min", "MIN" }, { "Max", "MAX" }, { "Avg", "AVG" }
         };
 
