@@ -56,6 +56,10 @@ namespace ELLARIO.Tests
             Assert.Equal(9, dal.SqlQueryGetList("SELECT * FROM TBL_Kind WHERE Weight > 5").Single().Weight);
             Assert.Null(dal.GetList("ID>5"));
 
+            Support.Scalar(Support.Customer, "ALTER TABLE TBL_Kind MODIFY Active BIT(1)");
+            Assert.Equal(new[] { true, false }, dal.GetList().Select(k => k.Active));
+            Assert.True(dal.GetModel(null, "ID", 1).Active);
+
             Assert.True(dal.Delete(null, "ID", 1));
             Assert.False(dal.Delete(null, "ID", 1));
             Assert.Single(dal.GetList());
@@ -114,6 +118,7 @@ namespace ELLARIO.Tests
             Assert.Equal(2, CacheHelp.GetUserDBSnRulesList().Count);
             Assert.Equal(2, CacheHelp.GetUserDBStationList().Count);
             CacheHelp.ClearUserDBStationList();
+            Assert.Equal(new[] { 0, 1, 2 }, CacheHelp.GetUserDBStationList(System.Web.HttpContext.Current).Select(s => s.ArtworkOrder));
             Assert.Equal(new[] { 0, 1, 2 }, CacheHelp.GetUserDBStationList().Select(s => s.ArtworkOrder));
         }
     }

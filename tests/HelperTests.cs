@@ -19,12 +19,14 @@ namespace ELLARIO.Tests
             Assert.Null(((string)null).ToSafeBR());
             Assert.Equal(("001", "01"), ("001002".GetDepartmentFatherID(), "01".GetDepartmentFatherID()));
             Assert.Equal(new[] { "中文...", "abcd...", "ab", "a-b...", "" }, new[] { "中文字符串".Substr(2), "abcdef".Substr(2), "ab".Substr(2), "a-b-c-d".Substr(3), ((string)null).Substr(2) });
-            Assert.Equal(new[] { "张**", "张*丰", "欧**娜", "ab****fg", "ab**", "a-**", "" }, new[] { "张三", "张三丰", "欧阳娜娜", "abcdefgh", "abc", "a-b", "" }.Select(s => s.InputStr()));
+            Assert.Equal(new[] { "张**", "张*丰", "欧**娜", "ab****gh", "ab**", "a-**", "" }, new[] { "张三", "张三丰", "欧阳娜娜", "abcdefgh", "abc", "a-b", "" }.Select(s => s.InputStr()));
             Assert.Equal("xy", "<b>x</b>&nbsp;y".RemoveHtml());
             Assert.Matches("^[0-9]{6}$", ELLARIO.Services.Extensions.StringExtensions.RndNum(6));
             var items = new Dictionary<string, string> { { "a", "1" } };
             Assert.Equal("$('#a').attr('name', 'amask');$('.maskstar').attr('disabled', true);$('.maskstar').val('***');", ELLARIO.Services.Extensions.StringExtensions.MaskStar(items, true));
             Assert.Equal("$('#a').attr('name', 'a');$('#a').val('1');$('.maskstar').attr('disabled', false);", ELLARIO.Services.Extensions.StringExtensions.MaskStar(items, false));
+            items["a"] = "it's";
+            Assert.Contains("$('#a').val('it\\u0027s');", ELLARIO.Services.Extensions.StringExtensions.MaskStar(items, false));
             Assert.Equal(("a,b", ""), ("a".ToAutoComplate("b"), "a".ToAutoComplate("")));
             Assert.Equal(("<font color='red'>3</font>", "0"), (3.ToRedColor(), 0.ToRedColor()));
             Assert.Equal(("", "5"), (((object)null).ToSafeString(), ((object)5).ToSafeString()));
@@ -92,6 +94,8 @@ namespace ELLARIO.Tests
             Assert.True(CookieExtensions.CheckCookie("a"));
             CookieExtensions.RemoveCookie("a");
             Assert.False(CookieExtensions.CheckCookie("a"));
+            Assert.Contains("a", System.Web.HttpContext.Current.Response.Cookies.AllKeys);
+            Assert.True(System.Web.HttpContext.Current.Response.Cookies["a"].Expires < DateTime.Now);
         }
     }
 }

@@ -37,6 +37,7 @@ namespace ELLARIO.Tests
             Assert.Equal(2, RedisHelper.HashGet<Note>("h", "a").ID);
             Assert.Null(RedisHelper.HashGet<Note>("h", "x"));
             Assert.Equal(new[] { 3, 4 }, RedisHelper.HashGet<Note>("h", new[] { "b", "c" }).ConvertAll(n => n.ID));
+            Assert.Null(RedisHelper.HashGet<Note>("h", new[] { "b", "x" })[1]);
             Assert.Equal(new string[] { null }, RedisHelper.HashGet<string>("h2", new[] { "x" }));
             Assert.Equal(3, RedisHelper.HashGetAll<Note>("h").Count);
             Assert.Equal(new[] { "a", "b", "c" }, RedisHelper.HashKeys("h"));

@@ -395,13 +395,12 @@ namespace ELLARIO.Services.Cache
             if (tbldb != null)
             {
                 string key = tbldb.DatabaseName + userDBStationListKey;
-                // This overload and the HttpContext one share the same key, but only this one
-                // sorts by ArtworkOrder. The order of the cached list depends on which overload
-                // filled the key first.
+                // This overload and the HttpContext one share the same key, and both sort by
+                // ArtworkOrder.
                 return BaseCacheHelpRedis.GetCache(key, () =>
                 {
                     //艺道序
-                    var model = new DALHelperCustom<TBL_StationList>("TBL_StationList").GetList().OrderBy(x => x.ArtworkOrder).ToList();
+                    var model = new DALHelperCustom<TBL_StationList>("TBL_StationList").GetList()?.OrderBy(x => x.ArtworkOrder).ToList();
                     return model;
                 });
             }
@@ -421,7 +420,7 @@ namespace ELLARIO.Services.Cache
                 string key = tbldb.DatabaseName + userDBStationListKey;
                 return BaseCacheHelpRedis.GetCache(key, () =>
                 {
-                    var model = new DALHelperCustom<TBL_StationList>("TBL_StationList").GetList();
+                    var model = new DALHelperCustom<TBL_StationList>("TBL_StationList").GetList()?.OrderBy(x => x.ArtworkOrder).ToList();
                     return model;
                 });
             }

@@ -75,6 +75,7 @@ namespace ELLARIO.Services.Extensions
         /// <param name="strName"></param>
         public static void RemoveCookie(string strName)
         {
+            HttpContext.Current.Response.Cookies.Add(new HttpCookie(strName) { Expires = DateTime.Now.AddDays(-1) });
             HttpContext.Current.Request.Cookies.Remove(strName);
         }
         #endregion

@@ -55,7 +55,7 @@ namespace ELLARIO.Services.Extensions
                 }
 
                 PropertyInfo tp = targetType.GetProperty(info.Name, BindingFlags.Public | BindingFlags.Instance);
-                if ((tp != null) && tp.CanWrite)
+                if ((tp != null) && tp.CanWrite && tp.PropertyType.IsAssignableFrom(info.PropertyType))
                 {
                     tp.SetValue(target, info.GetValue(source, null), null);
                 }

@@ -126,7 +126,7 @@ namespace ELLARIO.Services.Extensions
                     {
                         return string.Format("{0}**", source.Substring(0, Math.Min(2, source.Length)));
                     }
-                    return string.Format("{0}****{1}", source.Substring(0, 2), source.Substring(source.Length - 3, 2));
+                    return string.Format("{0}****{1}", source.Substring(0, 2), source.Substring(source.Length - 2, 2));
                 }
             }
             return string.Empty;
@@ -187,7 +187,7 @@ namespace ELLARIO.Services.Extensions
                 foreach (var item in items)
                 {
                     jsStr.Append("$('#" + item.Key + "').attr('name', '" + item.Key + "');");
-                    jsStr.Append("$('#" + item.Key + "').val('" + item.Value + "');");
+                    jsStr.Append("$('#" + item.Key + "').val('" + HttpUtility.JavaScriptStringEncode(item.Value) + "');");
                 }
                 jsStr.Append("$('.maskstar').attr('disabled', false);");
             }
@@ -241,7 +241,7 @@ namespace ELLARIO.Services.Extensions
             byte[] gb_bytes = gb.GetBytes(str);//转换前的gb2312的字节码数组
             for (int i = 0; i < gb_bytes.Length; i++)
             {
-                string bStr = "%" + gb_bytes[i].ToString("x");
+                string bStr = "%" + gb_bytes[i].ToString("x2");
 
                 outStr += bStr;
             }

@@ -92,7 +92,7 @@ namespace ELLARIO.Services.Tool
                 return values.Select(v => (T)(object)(string)v).ToList();
             }
 
-            values.ForEach(d => { result.Add(ConvertObj<T>(d)); });
+            values.ForEach(d => { result.Add(d.IsNull ? default(T) : ConvertObj<T>(d)); });
             return result;
         }
 

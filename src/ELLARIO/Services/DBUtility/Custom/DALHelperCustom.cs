@@ -305,7 +305,7 @@ namespace ELLARIO.Services.DBUtility.Custom
                                     propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, bool.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
                                     break;
                                 default:
                                     propertyinfo.SetValue(entitys, value, null);
@@ -361,7 +361,7 @@ namespace ELLARIO.Services.DBUtility.Custom
                                     propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, bool.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
                                     break;
                                 default:
                                     propertyinfo.SetValue(entitys, value, null);
@@ -412,7 +412,7 @@ namespace ELLARIO.Services.DBUtility.Custom
                                     propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, bool.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
                                     break;
 
                                 default:
