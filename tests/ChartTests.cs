@@ -58,6 +58,21 @@ namespace ELLARIO.Tests
         }
 
         [Fact]
+        public void ChartsCountOnlyTheDaysOfTheirColumns()
+        {
+            Make();
+            Support.Scalar(Support.Customer, "INSERT INTO TBL_10_3_TestLog (StartTime, TestResult, DUT_SN, OrderID, DateTime_2nd) VALUES (@0, 1, 'SN3', 100, @0), (@1, 1, 'OLD', 99, @1)",
+                Today.AddHours(11), Day1.AddDays(-3));
+            var order = Rows(Stats(new RequestOrderStats { IsOrder = true, EndDate = Day2 })).Single();
+            Assert.Equal(("1", "1"), (order[Day(Day2)], order["已完成"]));
+
+            Func<RequestOrdersPlanned, IEnumerable<string>> speed = request => Rows(EllarioChart.GetOrdersPlannedSpeedDetails(request, CacheHelp.GetUserDBProjectList(), CacheHelp.GetUserDBOrderList(), CacheHelp.GetUserDBCustomerList(), CacheHelp.GetUserDBStationList(), Users.GerOnUserCofin()))
+                .Select(r => string.Join(",", r.Values)).Where(r => r.StartsWith("T2"));
+            Assert.Equal(new[] { "T2,当日,,1,1", "T2,累计,,1,2" }, speed(new RequestOrdersPlanned { id = 100 }));
+            Assert.Equal(new[] { "T2,当日,,1", "T2,累计,,1" }, speed(new RequestOrdersPlanned { id = 100, IsOrder = true, EndDate = Day2 }));
+        }
+
+        [Fact]
         public void ScheduleFillsEachDatabasesOrderList()
         {
             Make();

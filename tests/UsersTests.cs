@@ -72,6 +72,10 @@ namespace ELLARIO.Tests
             Assert.Null(Users.GerOnUserAuth(user.UserID));
             ("UserCustomerCashRa-" + user.UserID).SetCache(db);
             Assert.Equal("uts_customer", Users.GerOnUserAuth(user.UserID).DatabaseName);
+
+            // A background thread has no current request, only the one handed to it.
+            System.Web.HttpContext.Current = null;
+            Assert.Equal("uts_customer", Users.GerOnUserCustomer(context).DatabaseName);
         }
 
         [Fact]

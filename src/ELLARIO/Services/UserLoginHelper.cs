@@ -78,6 +78,7 @@ namespace ELLARIO.Services
                 if (pwd == null) return null;
                 var uts = new Uts_ManageEntities();
                 user = uts.TBL_UTS_Manage_User.SingleOrDefault(a => a.UserName == keyword.Trim() && a.Password == pwd);
+                uts.Dispose();
                 if (user != null)
                 {
                     return user;
@@ -98,6 +99,7 @@ namespace ELLARIO.Services
                 if (pwd == null) return null;
                 var uts = new Uts_ManageEntities();
                 user = uts.TBL_UTS_Manage_User.SingleOrDefault(a => a.UserName == keyword.Trim() && a.Password == pwd);
+                uts.Dispose();
                 if (user != null)
                 {
                     return user;
@@ -144,6 +146,7 @@ namespace ELLARIO.Services
                 if (pwd == null) return false;
                 var uts = new Uts_ManageEntities();
                 var user = uts.TBL_UTS_Manage_User.SingleOrDefault(a => a.UserName == keyword.Trim() && a.Password == pwd);
+                uts.Dispose();
                 if (user != null) return true;
             }
             return false;

@@ -182,6 +182,7 @@ namespace ELLARIO.Services.Manager
                     catch (MySqlException ex)
                     {
                         returnResult.Message = ex.Message;
+                        return returnResult;
                     }
                 }
                 qaResponseDataquery.ProductNumbers = number;
@@ -392,7 +393,8 @@ namespace ELLARIO.Services.Manager
                     {
                         StationID = s.StationID,
                         StationName = s.StationName,
-                        StationType = s.StationType
+                        StationType = s.StationType,
+                        ArtworkOrder = s.ArtworkOrder
                     }).ToList();
                 string number = reqModel.Number.Trim();
                 List<TBL_Station> stationlist = Allstationlist.Where(x => x.StationType == StationType.Assem.GetEnumDesc()).OrderByDescending(x => x.ArtworkOrder).ToList();
@@ -469,6 +471,7 @@ namespace ELLARIO.Services.Manager
                     {
                         returnResult.Message = ex.Message;
                         Logs.WriteErrorLog(ex);
+                        return returnResult;
                     }
                 }
                 qaResultVM.ProductNumbers = number;
@@ -707,6 +710,7 @@ namespace ELLARIO.Services.Manager
                     {
                         returnResult.Message = "网络系统繁忙，请稍候再试!";
                         Logs.WriteErrorLog(ex);
+                        return returnResult;
                     }
                     returnResult.Data = QADataSearchList;
                     returnResult.Status = 200;

@@ -141,6 +141,13 @@ namespace ELLARIO.Services.Manager
                         var stationList = cacheUserStationList.Where(x => x.ProjectID == item.ProductID 
                                             && (x.StationType == StationType.Test.GetEnumDesc() || x.StationType == StationType.Test2.GetEnumDesc()))
                                                 .OrderByDescending(o => o.ArtworkOrder).FirstOrDefault();
+                        // Without a test station the order is listed with nothing finished.
+                        if (stationList == null)
+                        {
+                            drSub["已完成"] = FinishedCount;
+                            dt.Rows.Add(drSub);
+                            continue;
+                        }
 
                         tableName = string.Format(TestLogTbName, item.ProductID, stationList.StationID);
 
@@ -155,9 +162,9 @@ namespace ELLARIO.Services.Manager
                             // with the parameter strings orders like the times themselves.
                             sql += " AND (DATE_FORMAT({0}, '%Y-%m-%d %H:%i:%s') >=@MinTime)";
                         }
-                        // The upper bound applies only together with a start date. @MaxTime is
+                        // The upper bound applies whenever an end date is given. @MaxTime is
                         // still added below and is unused otherwise.
-                        if (reqModel.EndDate != null && reqModel.StartDate != null)
+                        if (reqModel.EndDate != null)
                         {
                             sql += " AND (DATE_FORMAT({0}, '%Y-%m-%d %H:%i:%s') <=@MaxTime)";
                         }
@@ -297,11 +304,13 @@ namespace ELLARIO.Services.Manager
                             sql += " AND OrderID=@OrderID";
                         }
 
-                        if (reqModel.StartDate != null)
+                        // Outside order mode the first date column, the order's creation day
+                        // without a start date, is also the lower bound.
+                        if (reqModel.StartDate != null || !reqModel.IsOrder)
                         {
                             sql += " AND (DATE_FORMAT({0}, '%Y-%m-%d %H:%i:%s') >=@MinTime)";
                         }
-                        if (reqModel.EndDate != null && reqModel.StartDate != null)
+                        if (reqModel.EndDate != null)
                         {
                             sql += " AND (DATE_FORMAT({0}, '%Y-%m-%d %H:%i:%s') <=@MaxTime)";
                         }
@@ -595,7 +604,7 @@ namespace ELLARIO.Services.Manager
 
                 foreach (var db in sysDBList)
                 {
-                    orders = CacheHelp.GetUserDBOrderList(db.DatabaseName).Where(x => x.OrderStatus == 4 && x.OrderStatus == 5);
+                    orders = CacheHelp.GetUserDBOrderList(db.DatabaseName).Where(x => x.OrderStatus == 4 || x.OrderStatus == 5);
                 }
             }
         }

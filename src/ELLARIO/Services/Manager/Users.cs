@@ -44,6 +44,7 @@ namespace ELLARIO.Services.Manager
             {
                 var ndb = new Uts_ManageEntities();
                 var Auth = ndb.TBL_UTS_Manage_UserAuth_Operation.Where(a => a.UserID == userID).ToList();
+                ndb.Dispose();
                 if (Auth != null && Auth.Count() > 0)
                 {
                     cacheKey.SetCache(Auth);
@@ -94,6 +95,7 @@ namespace ELLARIO.Services.Manager
         }
         public static TBL_UTS_Manage_DBList GerOnUserCustomer(HttpContext context)
         {
+            var Umodel = UserLoginHelper.CurrentUserAsync(context);
             int onCustomer = CacheHelp.GetUserOperation(Umodel.UserName, 0);
             if (onCustomer != 0)
             {
@@ -179,22 +181,24 @@ namespace ELLARIO.Services.Manager
                     throw new CustomException("会员编号只能为字母、数字和下划线");
                 if (entity.UserName.Length > 20)
                     throw new CustomException("会员编号长度超过20个字符");
-                var ndb = new Uts_ManageEntities();
-                if (ndb.TBL_UTS_Manage_User.Where(x => x.UserName == entity.UserName.Trim()).Count() > 0)
-                    throw new CustomException("用户名已被使用");
-                entity.IsValid = true;
-                entity.IsAdmin = false;
-                entity.Password = entity.Password.ToMD5().ToMD5();
-                entity.CreateTime = DateTime.Now;
-                ndb.TBL_UTS_Manage_User.Add(entity);
-                ndb.SaveChanges();
-                if (haveDBName.Count() > 0)
+                using (var ndb = new Uts_ManageEntities())
                 {
-                    for (var i = 0; i < haveDBName.Count(); i++)
-                    {
-                        ndb.TBL_UTS_Manage_UserAuth_Operation.Add(new TBL_UTS_Manage_UserAuth_Operation() { UserID = entity.UserID, DatabaseID = haveDBName[i].ToInt(), DatabaseName = cacheSysDBList.SingleOrDefault(x => x.DatabaseID == haveDBName[i].ToInt()).DatabaseName });
-                    }
+                    if (ndb.TBL_UTS_Manage_User.Where(x => x.UserName == entity.UserName.Trim()).Count() > 0)
+                        throw new CustomException("用户名已被使用");
+                    entity.IsValid = true;
+                    entity.IsAdmin = false;
+                    entity.Password = entity.Password.ToMD5().ToMD5();
+                    entity.CreateTime = DateTime.Now;
+                    ndb.TBL_UTS_Manage_User.Add(entity);
                     ndb.SaveChanges();
+                    if (haveDBName.Count() > 0)
+                    {
+                        for (var i = 0; i < haveDBName.Count(); i++)
+                        {
+                            ndb.TBL_UTS_Manage_UserAuth_Operation.Add(new TBL_UTS_Manage_UserAuth_Operation() { UserID = entity.UserID, DatabaseID = haveDBName[i].ToInt(), DatabaseName = cacheSysDBList.SingleOrDefault(x => x.DatabaseID == haveDBName[i].ToInt())?.DatabaseName });
+                        }
+                        ndb.SaveChanges();
+                    }
                 }
                 CacheHelp.ClearUserAuthList();
                 result.Status = 200;
