@@ -77,7 +77,8 @@ namespace ELLARIO.Tests
 
             Assert.Equal(new DateTime(2026, 1, 2), "2026-01-02".ToDateTime());
             Assert.Null("soon".ToDateTime());
-            Assert.Equal(TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)).AddSeconds(1), "10000000".ToDateTime());
+            var epoch = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
+            Assert.Equal((epoch.AddSeconds(1767225600), epoch.AddSeconds(1767225600)), ("1767225600".ToDateTime(), "1767225600000".ToDateTime()));
             Assert.Equal((12, 0), ("12".ToInt(), "x".ToInt()));
         }
 

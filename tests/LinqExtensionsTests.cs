@@ -61,6 +61,7 @@ namespace ELLARIO.Tests
             Assert.Equal(new[] { 1, 3 }, Where("S", "1,3"));
             Assert.Equal(new[] { 2, 3 }, Where("L", "2,3"));
             Assert.Equal(new[] { 2 }, Where("N>", "1"));
+            Assert.Equal(new[] { 2 }, Where("N", "2"));
             Assert.Equal(new[] { 1, 2 }, Where("D<=", "2026/01/02"));
             Assert.Equal(new[] { 2 }, Where("Id>", "1", "Name", "%ob%", "Unknown", "1"));
         }

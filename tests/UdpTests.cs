@@ -71,6 +71,9 @@ namespace ELLARIO.Tests
             Service();
             new Thread(UDPHelp_New.CreatSocket) { IsBackground = true }.Start();
             Thread.Sleep(500);
+            var type100 = Heartbeat(7);
+            type100[4] = 100;
+            Assert.NotNull(Send(5930, type100));
             var reply = Send(5930, Heartbeat(7));
             Assert.Equal(new byte[] { 0xAA, 0x55, 4, 1 + 160, 127, 0, 0, 1 }, new[] { reply[0], reply[1], reply[2], reply[4], reply[5], reply[6], reply[7], reply[8] });
             Assert.NotNull(CacheHelp.GetHashService(7).ServiceOnlineDateTime);

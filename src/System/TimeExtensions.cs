@@ -8,7 +8,7 @@ namespace System
             if (long.TryParse(timeStamp, out ticks))
             {
                 DateTime startTime = TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1));
-                TimeSpan toNow = new TimeSpan(ticks);
+                TimeSpan toNow = new TimeSpan(ticks * (timeStamp.Length > 10 ? TimeSpan.TicksPerMillisecond : TimeSpan.TicksPerSecond));
                 return startTime.Add(toNow);
             }
             else

@@ -84,7 +84,7 @@ namespace FaceMachines.Services
                 catch (Exception ex)
                 {
                     Logs.WriteErrorTimingUDPLog("UDP接收错误:",ex);
-                    break;
+                    continue;
                 }
  
             }

@@ -84,7 +84,7 @@ namespace FaceMachines.Services
             byte[] backData = new byte[256];
             int DataLen = Convert.ToInt32(data[2]);
             //验证字节长度
-            if (len - DataLen == 5)
+            if (len - DataLen == 5 && data[4] <= byte.MaxValue - 160)
             {
                 #region 设备端请求->IP端口服务器回应处理
                 IPEndPoint v4 = Remote as IPEndPoint;

@@ -103,23 +103,23 @@ namespace System.Linq
                             {
                                 // Dates arrive as year/month/day only, so the bound is pushed one
                                 // day forward to keep the whole end day. "Date<=2015/11/21"
-                                // compares against 2015/11/22 00:00.
+                                // compares as less than 2015/11/22 00:00.
                                 if (ReturnType == typeof(DateTime)) ConvertValue = ((DateTime)ConvertValue).AddDays(1);//時間特別處理 因為時間比較都有含時分秒 而目前前端只有年月日 會讓小於等於的條件縮小
-                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(ConvertValue, ReturnType), Equal));
+                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(ConvertValue, ReturnType), Equal && ReturnType != typeof(DateTime)));
                             }
                             else if (properties[bKey].GetMethod.ReturnType.GenericTypeArguments.Count() > 0 &&
                                 TryParser(nameValues[key], properties[bKey].GetMethod.ReturnType.GenericTypeArguments[0], out ConvertValue))
                             {
                                 if (properties[bKey].GetMethod.ReturnType.GenericTypeArguments[0] == typeof(DateTime))
                                     ConvertValue = ((DateTime)ConvertValue).AddDays(1);
-                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(ConvertValue, ReturnType), Equal));
+                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(ConvertValue, ReturnType), Equal && properties[bKey].GetMethod.ReturnType.GenericTypeArguments[0] != typeof(DateTime)));
                             }
                             else if (ReturnType == typeof(DateTime?))
                             {
                                 // The same one-day shift applies when the nullable date is read
                                 // through ToDateTime.
                                 DateTime dateTime = nameValues[key].ToDateTime().GetValueOrDefault().AddDays(1);
-                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(dateTime, typeof(DateTime?)), Equal));
+                                body.Add(AddGreaterLessThan(bMemberExpression, Expression.Constant(dateTime, typeof(DateTime?)), false));
                             }
                         }
 
@@ -172,6 +172,10 @@ namespace System.Linq
                             }
                         }
                         else if (TryParser(nameValues[key], ReturnType, out Object ConvertObject))
+                        {
+                            body.Add(Expression.Equal(bMemberExpression, Expression.Constant(ConvertObject, ReturnType)));
+                        }
+                        else if (ReturnType.GenericTypeArguments.Count() > 0 && TryParser(nameValues[key], ReturnType.GenericTypeArguments[0], out ConvertObject))
                         {
                             body.Add(Expression.Equal(bMemberExpression, Expression.Constant(ConvertObject, ReturnType)));
                         }
