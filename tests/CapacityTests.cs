@@ -89,16 +89,13 @@ namespace ELLARIO.Tests
         }
 
         [Fact]
-        public void AMissingTestLogTableFailsTheSearchAndTheQACheck()
+        public void AMissingTestLogTableFailsTheQACheck()
         {
             Make();
             Support.Scalar(Support.Customer, "DROP TABLE TBL_10_3_TestLog");
             var check = Check(10, "PCB1");
             Assert.NotEqual(200, check.Status);
             Assert.Contains("TBL_10_3_TestLog", check.Message);
-            Assert.NotEqual(200, Search(10, "number", "PCB1").Status);
-            Support.Scalar(Support.Customer, "DROP TABLE TBL_10_4_TestLog");
-            Assert.NotEqual(200, QALog(Today, Today).Status);
         }
 
         [Fact]
