@@ -78,6 +78,7 @@ namespace ELLARIO.Tests
             Assert.Null(CacheHelp.GetUserDBStationList(System.Web.HttpContext.Current));
             Assert.Null(CacheHelp.GetUserDBSnRulesList());
             CacheHelp.GetUserOperation("operator", db);
+            Assert.Null(CacheHelp.GetUserDBStationList());
             Support.Scalar(Support.Customer, @"INSERT INTO TBL_Customer VALUES (1, 'ACME');
                 INSERT INTO TBL_Project VALUES (10, 'P10');
                 INSERT INTO TBL_ProductionLine () VALUES ();
