@@ -31,9 +31,9 @@ namespace ELLARIO.Services.Manager
         public static int GerOnProjectMaxID(int ProjectID, List<TBL_StationList> cacheUserStation, HttpContext context)
         {
             int AStationID = cacheUserStation.Where(x => x.ProjectID == ProjectID).Min(m => m.StationID);
-            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", ProjectID, AStationID);
+            string tableName = string.Format(TestLogTbName, ProjectID, AStationID);
             StringBuilder strSql = new StringBuilder();
-            strSql.Append("select max(ID) from " + TestLogTbName);
+            strSql.Append("select max(ID) from " + tableName);
             //获取连接串
             string connectionString = Users.GerOnUserCofin(context);
             using (MySqlConnection connection = new MySqlConnection(connectionString))
@@ -92,7 +92,6 @@ namespace ELLARIO.Services.Manager
                     returnResult.Message = "请输入查询关键词";
                     return returnResult;
                 }
-                List<string> checkList = new List<string>();
                 StringBuilder strSql = new StringBuilder();
                 ResponseDataquerySearch qaResponseDataquery = new ResponseDataquerySearch();
                 List<DataQuerySearch> DataQuerySearchList = new List<DataQuerySearch>();
@@ -119,9 +118,9 @@ namespace ELLARIO.Services.Manager
                         MySqlDataAdapter comm = new MySqlDataAdapter();
                         if (reqModel.KeyWhere == "testLogID")
                         {
-                            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.ProjectID, Allstationlist.Min(m => m.StationID));
-                            sqlnumber = "SELECT DUT_SN FROM `" + TestLogTbName + "` WHERE ID=" + reqModel.KeyWord.ToInt();
-                            comm = new MySqlDataAdapter(sqlnumber.ToString(), connection);
+                            string tableName = string.Format(TestLogTbName, reqModel.ProjectID, Allstationlist.Min(m => m.StationID));
+                            sqlnumber = "SELECT DUT_SN FROM `" + tableName + "` WHERE ID=" + reqModel.KeyWord.ToInt();
+                            comm = new MySqlDataAdapter(sqlnumber, connection);
                             comm.Fill(ds, "ds");
                             if (ds.Tables[0].Rows.Count > 0)
                             {
@@ -140,9 +139,9 @@ namespace ELLARIO.Services.Manager
                         foreach (TBL_Station station in stationlist)
                         {
                             ds.Clear();
-                            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.ProjectID, station.StationID);
-                            sqlnumber = "select AssemblySn from " + TestLogTbName + " Where locate(CONCAT(',',@number,','),CONCAT(',',AssemblySn,','))";
-                            comm = new MySqlDataAdapter(sqlnumber.ToString(), connection);
+                            string tableName = string.Format(TestLogTbName, reqModel.ProjectID, station.StationID);
+                            sqlnumber = "select AssemblySn from " + tableName + " Where locate(CONCAT(',',@number,','),CONCAT(',',AssemblySn,','))";
+                            comm = new MySqlDataAdapter(sqlnumber, connection);
                             comm.SelectCommand.Parameters.AddWithValue("@number", number);
                             comm.Fill(ds, "ds");
                             if (ds.Tables[0].Rows.Count > 0)
@@ -157,8 +156,8 @@ namespace ELLARIO.Services.Manager
                             ds.Clear();
                             DataQuerySearchList = null;
                             strSql.Remove(0, strSql.Length);
-                            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.ProjectID, station.StationID);
-                            strSql.Append("SELECT ID,StartTime,TestResult,DUT_SN FROM " + TestLogTbName);
+                            string tableName = string.Format(TestLogTbName, reqModel.ProjectID, station.StationID);
+                            strSql.Append("SELECT ID,StartTime,TestResult,DUT_SN FROM " + tableName);
                             strSql.Append(" WHERE locate(CONCAT(',',DUT_SN,','),CONCAT(',',@number,','))");
                             comm = new MySqlDataAdapter(strSql.ToString(), connection);
                             comm.SelectCommand.Parameters.AddWithValue("@number", number);
@@ -222,9 +221,9 @@ namespace ELLARIO.Services.Manager
                 {
                     connection.Open();
                     MySqlDataAdapter comm = new MySqlDataAdapter();
-                    string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", projectID, stationID);
-                    string strSql = "SELECT * FROM `" + TestLogTbName + "` WHERE ID=" + id;
-                    comm = new MySqlDataAdapter(strSql.ToString(), connection);
+                    string tableName = string.Format(TestLogTbName, projectID, stationID);
+                    string strSql = "SELECT * FROM `" + tableName + "` WHERE ID=" + id;
+                    comm = new MySqlDataAdapter(strSql, connection);
                     comm.Fill(ds, "ds");
                     List<Dictionary<string, object>> DictionaryList = new List<Dictionary<string, object>>();
                     //循环返回数据集
@@ -271,12 +270,12 @@ namespace ELLARIO.Services.Manager
                     returnResult.Message = "当前机型无测试站";
                     return returnResult;
                 }
-                ResponseEveryDate qaResponseDataquery = new ResponseEveryDate();
+                ResponseEveryDate responseEveryDate = new ResponseEveryDate();
                 List<DataQuerySearch> DataQuerySearchList = new List<DataQuerySearch>();
                 int count = 0;
                 int page = reqModel.page;
                 int pagesize = reqModel.pagesize;
-                string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.ProjectID, station.StationID);
+                string tableName = string.Format(TestLogTbName, reqModel.ProjectID, station.StationID);
                 DateTime StartDate = reqModel.StartDate ?? DateTime.Now;
                 string S_Date = StartDate.ToString("yyyy-MM-dd 00:00:00");
                 DateTime EndDate = reqModel.EndDate ?? DateTime.Now; EndDate = EndDate.AddDays(1);
@@ -305,7 +304,7 @@ namespace ELLARIO.Services.Manager
                     using (MySqlCommand command = new MySqlCommand())
                     {
                         command.Connection = connection;
-                        command.CommandText = "select count(*) from `" + TestLogTbName + "` WHERE " + strwhere + ";";
+                        command.CommandText = "select count(*) from `" + tableName + "` WHERE " + strwhere + ";";
                         object obj = command.ExecuteScalar();
                         if (!object.Equals(obj, null) && !object.Equals(obj, DBNull.Value))
                         {
@@ -313,7 +312,7 @@ namespace ELLARIO.Services.Manager
                         }
                     }
                     MySqlDataAdapter comm = new MySqlDataAdapter();
-                    string strSql = "SELECT ID,StartTime,TestResult,DUT_SN FROM " + TestLogTbName + " WHERE "
+                    string strSql = "SELECT ID,StartTime,TestResult,DUT_SN FROM " + tableName + " WHERE "
                         + strwhere + " order by ID desc LIMIT " + (page - 1) * pagesize + "," + pagesize + ";";
                     comm = new MySqlDataAdapter(strSql, connection);
                     comm.Fill(ds, "ds");
@@ -332,9 +331,9 @@ namespace ELLARIO.Services.Manager
                         });
                     }
 
-                    qaResponseDataquery.DataList = DataQuerySearchList;
-                    qaResponseDataquery.TotalCount = count;
-                    returnResult.Data = qaResponseDataquery;
+                    responseEveryDate.DataList = DataQuerySearchList;
+                    responseEveryDate.TotalCount = count;
+                    returnResult.Data = responseEveryDate;
                 }
                 returnResult.Status = 200;
             }
@@ -384,7 +383,7 @@ namespace ELLARIO.Services.Manager
 
                 bool testResult = true; //测试结果
                 List<string> checkList = new List<string>();  //测试信息
-                ResponseQAAjaxSearch qaResponseDataquery = new ResponseQAAjaxSearch();
+                ResponseQAAjaxSearch qaResponseAjaxSearch = new ResponseQAAjaxSearch();
                 QAResultVM qaResultVM = new QAResultVM();
                 List<QADataSearch> qADataSearches = new List<QADataSearch>();
                 List<TBL_Station> Allstationlist = cacheUserStation.Where(x => x.ProjectID == reqModel.ProjectID
@@ -413,9 +412,9 @@ namespace ELLARIO.Services.Manager
                         {
                             ds.Reset();
 
-                            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", project.ProjectID, station.StationID);
-                            sqlnumber = "select AssemblySn from " + TestLogTbName + " Where locate(CONCAT(',',@number,','),CONCAT(',',AssemblySn,','));";
-                            comm = new MySqlDataAdapter(sqlnumber.ToString(), connection);
+                            string tableName = string.Format(TestLogTbName, project.ProjectID, station.StationID);
+                            sqlnumber = "select AssemblySn from " + tableName + " Where locate(CONCAT(',',@number,','),CONCAT(',',AssemblySn,','));";
+                            comm = new MySqlDataAdapter(sqlnumber, connection);
                             comm.SelectCommand.Parameters.AddWithValue("@number", reqModel.Number.Trim());
                             comm.Fill(ds, "ds");
                             if (ds.Tables[0].Rows.Count > 0)
@@ -426,44 +425,44 @@ namespace ELLARIO.Services.Manager
                         }
                         StringBuilder strSql = new StringBuilder();
                         DALHelperCustom<QADataSearch> dal = new DALHelperCustom<QADataSearch>();
-                        List<QADataSearch> item = new List<QADataSearch>();
+                        List<QADataSearch> stationLogs = new List<QADataSearch>();
                         foreach (TBL_Station station in Allstationlist)
                         {
                             ds.Reset();
-                            item = null;
+                            stationLogs = null;
                             strSql.Remove(0, strSql.Length);
-                            string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", project.ProjectID, station.StationID);
+                            string tableName = string.Format(TestLogTbName, project.ProjectID, station.StationID);
                             //fixture此站的StartTime和测试时间，DataTime不同，专门特殊处理
                             if (station.StationType == StationType.Test2.GetEnumDesc())
                             {
-                                strSql.Append("SELECT DateTime_2nd as StartTime,TestResult,DUT_SN FROM " + TestLogTbName);
+                                strSql.Append("SELECT DateTime_2nd as StartTime,TestResult,DUT_SN FROM " + tableName);
                                 strSql.Append(" WHERE locate(CONCAT(',',DUT_SN,','),CONCAT(',',@number,','))");
                                 strSql.Append("  ORDER BY StartTime DESC LIMIT 1;");
                             }
                             else
                             {
-                                strSql.Append("SELECT StartTime,TestResult,DUT_SN FROM " + TestLogTbName);
+                                strSql.Append("SELECT StartTime,TestResult,DUT_SN FROM " + tableName);
                                 strSql.Append(" WHERE locate(CONCAT(',',DUT_SN,','),CONCAT(',',@number,','))");
                                 strSql.Append("  ORDER BY StartTime DESC LIMIT 1;");
                             }
                             comm = new MySqlDataAdapter(strSql.ToString(), connection);
                             comm.SelectCommand.Parameters.AddWithValue("@number", number);
                             comm.Fill(ds, "ds");
-                            item = dal.DataRowToModels(ds.Tables[0]);
-                            if (item.Where(x => x.TestResult == false).Count() > 0 || item.Where(x => x.TestResult == true).Count() == 0)
+                            stationLogs = dal.DataRowToModels(ds.Tables[0]);
+                            if (stationLogs.Where(x => x.TestResult == false).Count() > 0 || stationLogs.Where(x => x.TestResult == true).Count() == 0)
                             {
                                 testResult = false;
                             }
-                            foreach (QADataSearch item2 in item)
+                            foreach (QADataSearch stationLog in stationLogs)
                             {
                                 qADataSearches.Add(new QADataSearch
                                 {
                                     StationID = station.StationID,
-                                    StartTime = item2.StartTime == null ? "" : item2.StartTime,
-                                    TestResult = item2.TestResult,
+                                    StartTime = stationLog.StartTime == null ? "" : stationLog.StartTime,
+                                    TestResult = stationLog.TestResult,
                                     StationName = station.StationName
                                 });
-                                checkList.Add(station.StationName + ":" + item2.TestResult + " - " + item2.StartTime);
+                                checkList.Add(station.StationName + ":" + stationLog.TestResult + " - " + stationLog.StartTime);
                             }
                         }
                     }
@@ -479,9 +478,9 @@ namespace ELLARIO.Services.Manager
                 qaResultVM.CheckProc = string.Join("<br>", checkList.ToArray());
                 qaResultVM.ProjectID = reqModel.ProjectID;
                 qaResultVM.QAStationID = qastation.StationID;
-                qaResponseDataquery.qaResultVM = qaResultVM;
-                qaResponseDataquery.QADataSearchList = qADataSearches;
-                returnResult.Data = qaResponseDataquery;
+                qaResponseAjaxSearch.qaResultVM = qaResultVM;
+                qaResponseAjaxSearch.QADataSearchList = qADataSearches;
+                returnResult.Data = qaResponseAjaxSearch;
                 returnResult.Status = 200;
             }
             catch (CustomException ex)
@@ -504,7 +503,7 @@ namespace ELLARIO.Services.Manager
         /// 品质确认Submit
         /// </summary>
         /// <param name="reqModel"></param>
-        public static ReturnResult<object> QualityAssuranceSubmit(RequestQASubmit reqModel, int uesrID)
+        public static ReturnResult<object> QualityAssuranceSubmit(RequestQASubmit reqModel, int userID)
         {
             ReturnResult<object> returnResult = new ReturnResult<object>();
             try
@@ -515,7 +514,7 @@ namespace ELLARIO.Services.Manager
                 ResponseQASubmit qaSubmit = new ResponseQASubmit();
                 TBL_QA_TestLog qa_testlog = new TBL_QA_TestLog()
                 {
-                    UserID = uesrID,
+                    UserID = userID,
                     StartTime = DateTime.Now,
                     DUT_SN = reqModel.NumberSubmit,
                     TestResult = reqModel.QA_TestResultSubmit,
@@ -529,9 +528,9 @@ namespace ELLARIO.Services.Manager
                 {
                     qa_testlog.QA_CheckResult += ":" + reqModel.QARemarks;
                 }
-                string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.QA_ProjectID, reqModel.QA_QAStationID);
+                string tableName = string.Format(TestLogTbName, reqModel.QA_ProjectID, reqModel.QA_QAStationID);
                 StringBuilder strSql = new StringBuilder();
-                strSql.Append("insert into " + TestLogTbName + "(");
+                strSql.Append("insert into " + tableName + "(");
                 PropertyInfo[] properties = qa_testlog.GetType().GetProperties();
                 List<MySqlParameter> parms = new List<MySqlParameter>();
                 foreach (PropertyInfo property in properties)
@@ -563,9 +562,9 @@ namespace ELLARIO.Services.Manager
                             cmd.Connection = connection;
                             cmd.CommandText = strSql.ToString();
                             cmd.CommandType = CommandType.Text;
-                            if (parms.ToArray() != null)
+                            if (parms != null)
                             {
-                                foreach (MySqlParameter parm in parms.ToArray())
+                                foreach (MySqlParameter parm in parms)
                                 {
                                     if ((parm.Direction == ParameterDirection.InputOutput || parm.Direction == ParameterDirection.Input) &&
                                                               (parm.Value == null))
@@ -577,7 +576,7 @@ namespace ELLARIO.Services.Manager
                             }
                             affectedRows = cmd.ExecuteNonQuery();
                             cmd.Parameters.Clear();
-                            cmd.CommandText = "select COUNT(*) FROM " + TestLogTbName;
+                            cmd.CommandText = "select COUNT(*) FROM " + tableName;
                             object obj = cmd.ExecuteScalar();
                             if (Object.Equals(obj, null) || Object.Equals(obj, DBNull.Value))
                             {
@@ -586,7 +585,7 @@ namespace ELLARIO.Services.Manager
                             {
                                 total = int.Parse(obj.ToString());
                             }
-                            cmd.CommandText = "select COUNT(*) FROM " + TestLogTbName + " WHERE TO_DAYS('" + DateTime.Now.ToString("yyyy-MM-dd 00:00:00") + "')=TO_DAYS(StartTime)";
+                            cmd.CommandText = "select COUNT(*) FROM " + tableName + " WHERE TO_DAYS('" + DateTime.Now.ToString("yyyy-MM-dd 00:00:00") + "')=TO_DAYS(StartTime)";
                             obj = cmd.ExecuteScalar();
                             if (Object.Equals(obj, null) || Object.Equals(obj, DBNull.Value))
                             {
@@ -686,8 +685,8 @@ namespace ELLARIO.Services.Manager
                     {
                         StringBuilder strSql = new StringBuilder();
                         connection.Open();
-                        string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", reqModel.ProjectID, station.StationID);
-                        strSql.Append("select * from " + TestLogTbName);
+                        string tableName = string.Format(TestLogTbName, reqModel.ProjectID, station.StationID);
+                        strSql.Append("select * from " + tableName);
                         if (!String.IsNullOrEmpty(sqlWhere))
                         {
                             strSql.Append(sqlWhere);
@@ -757,7 +756,7 @@ namespace ELLARIO.Services.Manager
                     return returnResult;
                 }
 
-                ResponseEveryDaySearch responseQASubmit = new ResponseEveryDaySearch()
+                ResponseEveryDaySearch responseEveryDay = new ResponseEveryDaySearch()
                 {
                     ProjectName = project.ProjectName,
                     OrderNo = order.OrderNo,
@@ -779,11 +778,11 @@ namespace ELLARIO.Services.Manager
                     DateTime startTime = Convert.ToDateTime(order.CreateTime.ToString("yyyy/MM/dd"));
                     DateTime endTime = Convert.ToDateTime(DateTime.Now.ToString("yyyy/MM/dd"));
                     DataSet ds = new DataSet();
-                    MySqlDataAdapter comm3 = new MySqlDataAdapter();
+                    MySqlDataAdapter comm = new MySqlDataAdapter();
                     conn.Open();
                     sql = "SELECT * FROM `TBL_ProductionPlan` WHERE OrderID=" + order.OrderID + " ORDER BY ProductionTime LIMIT 0,1;";
-                    comm3 = new MySqlDataAdapter(sql, conn);
-                    comm3.Fill(ds, "ds");
+                    comm = new MySqlDataAdapter(sql, conn);
+                    comm.Fill(ds, "ds");
                     var startModels = new DALHelperCustom<TBL_ProductionPlan>().DataRowToModels(ds.Tables[0]);
                     if (startModels != null && startModels.Count() > 0)
                     {
@@ -801,7 +800,7 @@ namespace ELLARIO.Services.Manager
                     {
                         sql = "";
                         ds.Clear();
-                        string TestLogTbName = string.Format("TBL_{0}_{1}_TestLog", item.ProjectID, item.StationID);
+                        string tableName = string.Format(TestLogTbName, item.ProjectID, item.StationID);
                         DataRow nRow = dt.NewRow();
                         nRow["测试站"] = item.StationName;
                         nRow["数据"] = "总数";
@@ -815,16 +814,16 @@ namespace ELLARIO.Services.Manager
                         nRow4["测试站"] = item.StationName;
                         nRow4["数据"] = "FALL";
 
-                        sql = "select DUT_SN,TestResult,StartTime from `" + TestLogTbName + "` Where OrderID=" + oid;
+                        sql = "select DUT_SN,TestResult,StartTime from `" + tableName + "` Where OrderID=" + oid;
                         sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') >='{0}')", startTime.ToString("yyyy-MM-dd 00:00:00"));
                         sql += string.Format(" AND (DATE_FORMAT(StartTime, '%Y-%m-%d %H:%i:%s') <='{0}')", endTime.ToString("yyyy-MM-dd 23:59:59"));
                         sql += ";";
-                        comm3 = new MySqlDataAdapter(sql.ToString(), conn);
-                        comm3.Fill(ds, "ds");
+                        comm = new MySqlDataAdapter(sql, conn);
+                        comm.Fill(ds, "ds");
                         if (ds.Tables[0].Rows.Count > 0)
                         {
                             var dalvalue = dal.DataRowToModels(ds.Tables[0]);
-                            var varlues = from s in dalvalue
+                            var values = from s in dalvalue
                                           select new
                                           {
                                               StartTime = s.StartTime.ToString("yyyy/MM/dd"),
@@ -832,14 +831,14 @@ namespace ELLARIO.Services.Manager
                                               DUT_SN = s.DUT_SN,
                                               DataTime = s.StartTime
                                           };
-                            var GojectSN = varlues.GroupBy(x => x.StartTime).OrderBy(o => o.Key);
-                            foreach (var itemG in GojectSN)
+                            var dateGroups = values.GroupBy(x => x.StartTime).OrderBy(o => o.Key);
+                            foreach (var itemG in dateGroups)
                             {
-                                nRow[itemG.Key] = varlues.Where(x => x.StartTime == itemG.Key).Count();
-                                nRow2[itemG.Key] = varlues.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).Count();
-                                nRow3[itemG.Key] = varlues.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).
+                                nRow[itemG.Key] = values.Where(x => x.StartTime == itemG.Key).Count();
+                                nRow2[itemG.Key] = values.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).Count();
+                                nRow3[itemG.Key] = values.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).
                                     Select(s => s.OrderByDescending(o => o.DataTime).FirstOrDefault()).Where(x => x.TestResult == true).Count();
-                                nRow4[itemG.Key] = varlues.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).
+                                nRow4[itemG.Key] = values.Where(x => x.StartTime == itemG.Key).GroupBy(g => g.DUT_SN).
                                     Select(s => s.OrderByDescending(o => o.DataTime).FirstOrDefault()).Where(x => x.TestResult == false).Count();
                             }
                         }
@@ -850,8 +849,8 @@ namespace ELLARIO.Services.Manager
                     }
                 }
                 var varRowList = ModelHelper.TableToRow(dt);
-                responseQASubmit.Rows = varRowList;
-                returnResult.Data = responseQASubmit;
+                responseEveryDay.Rows = varRowList;
+                returnResult.Data = responseEveryDay;
                 returnResult.Status = 200;
             }
             catch (MySqlException ex)
