@@ -50,8 +50,8 @@ namespace ELLARIO.Services.Manager
                     }
                 }
 
-                // Only orders with status 5 are reported.
-                var cacheOrderList = cacheUserOrder.Where(x => x.OrderStatus == 5);
+                // Only orders in production are reported.
+                var cacheOrderList = cacheUserOrder.Where(x => x.OrderStatus == (int)OrderStatus.InProduction);
 
                 DateTime minTime = reqModel.StartDate ?? DateTime.Now;
                 if (project != null) { 
@@ -111,12 +111,12 @@ namespace ELLARIO.Services.Manager
 
                 var dALHelper = new DALHelperCustom<VM_PlannedSpeed>();
                 var models = new List<VM_PlannedSpeed>();
-                string conn = Users.GerOnUserCofin();
-                using (MySqlConnection conn1 = new MySqlConnection(conn))
+                string connectionString = Users.GerOnUserCofin();
+                using (MySqlConnection conn = new MySqlConnection(connectionString))
                 {
 
                     DataSet ds = new DataSet();
-                    conn1.Open();
+                    conn.Open();
                     MySqlDataAdapter sda = new MySqlDataAdapter();
                     string sql = "";
                     foreach (var item in cacheOrderList)
@@ -138,18 +138,18 @@ namespace ELLARIO.Services.Manager
 
                         // Counts come from the test station with the highest ArtworkOrder for the
                         // order's product.
-                        var stationList = cacheUserStationList.Where(x => x.ProjectID == item.ProductID 
+                        var testStation = cacheUserStationList.Where(x => x.ProjectID == item.ProductID 
                                             && (x.StationType == StationType.Test.GetEnumDesc() || x.StationType == StationType.Test2.GetEnumDesc()))
                                                 .OrderByDescending(o => o.ArtworkOrder).FirstOrDefault();
                         // Without a test station the order is listed with nothing finished.
-                        if (stationList == null)
+                        if (testStation == null)
                         {
                             drSub["已完成"] = FinishedCount;
                             dt.Rows.Add(drSub);
                             continue;
                         }
 
-                        tableName = string.Format(TestLogTbName, item.ProductID, stationList.StationID);
+                        tableName = string.Format(TestLogTbName, item.ProductID, testStation.StationID);
 
                         // The table name depends on product and station, so it is concatenated
                         // rather than passed as a parameter. {0} is the time column, filled in by
@@ -175,7 +175,7 @@ namespace ELLARIO.Services.Manager
                         sql += " GROUP BY DAYS;";
 
                         // Test2 stations record their time in DateTime_2nd rather than StartTime.
-                        if (stationList.StationType == StationType.Test2.GetEnumDesc())
+                        if (testStation.StationType == StationType.Test2.GetEnumDesc())
                         {
                             sql = string.Format(sql, "DateTime_2nd");
                         }
@@ -184,7 +184,7 @@ namespace ELLARIO.Services.Manager
                             sql = string.Format(sql, "StartTime");
                         }
 
-                        sda = new MySqlDataAdapter(sql, conn1);
+                        sda = new MySqlDataAdapter(sql, conn);
                         sda.SelectCommand.Parameters.AddWithValue("@MinTime", minTime.ToString("yyyy-MM-dd 00:00:00"));
                         sda.SelectCommand.Parameters.AddWithValue("@MaxTime", maxTime.ToString("yyyy-MM-dd 23:59:59"));
                         sda.SelectCommand.Parameters.AddWithValue("@OrderID", item.OrderID);
@@ -604,7 +604,7 @@ namespace ELLARIO.Services.Manager
 
                 foreach (var db in sysDBList)
                 {
-                    orders = CacheHelp.GetUserDBOrderList(db.DatabaseName).Where(x => x.OrderStatus == 4 || x.OrderStatus == 5);
+                    orders = CacheHelp.GetUserDBOrderList(db.DatabaseName).Where(x => x.OrderStatus == (int)OrderStatus.ProductionPlan || x.OrderStatus == (int)OrderStatus.InProduction);
                 }
             }
         }
