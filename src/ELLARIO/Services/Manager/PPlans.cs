@@ -68,11 +68,11 @@ namespace ELLARIO.Services.Manager
                                   select tmpStation;
 
             // IDs of the stations that have plan rows. Only these stations get a row pair.
-            HashSet<int> excludedFactionSet = new HashSet<int>(from s in outStationGroup
-                                                               select s.Key);
+            HashSet<int> plannedStationIDs = new HashSet<int>(from s in outStationGroup
+                                                              select s.Key);
 
             var stationList = from item in cacheUserStationList
-                              where (excludedFactionSet.Contains(item.StationID))
+                              where (plannedStationIDs.Contains(item.StationID))
                               orderby item.ArtworkOrder
                               select item;
 
@@ -98,7 +98,7 @@ namespace ELLARIO.Services.Manager
             }
             Int32 rowIndex = 0;
             string columnName = "";
-            VM_TBL_PPlan item2 = new VM_TBL_PPlan();
+            VM_TBL_PPlan plan = new VM_TBL_PPlan();
 
             foreach (var item in outProductionTimeGroup)
             {
@@ -110,12 +110,12 @@ namespace ELLARIO.Services.Manager
                 //数据
                 foreach (var itemStation in stationList)
                 {
-                    item2 = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.StationID);
+                    plan = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.StationID);
                     // An empty string marks a date with no plan for this station.
-                    dt.Rows[rowIndex][columnName] = item2 == null ? "" : item2.ObjectiveYield.ToString();
+                    dt.Rows[rowIndex][columnName] = plan == null ? "" : plan.ObjectiveYield.ToString();
                     rowIndex++;
 
-                    dt.Rows[rowIndex][columnName] = item2 == null ? "" : item2.ObjectiveYieldTotal.ToString();
+                    dt.Rows[rowIndex][columnName] = plan == null ? "" : plan.ObjectiveYieldTotal.ToString();
                     rowIndex++;
 
 
@@ -197,9 +197,6 @@ namespace ELLARIO.Services.Manager
                                   group g by g.StationID into tmpStation
                                   select tmpStation;
 
-            HashSet<int> excludedFactionSet = new HashSet<int>(from s in outStationGroup
-                                                               select s.Key);
-
 
             DataTable dt = new DataTable("Datas");
             dt.Columns.Add("Type", Type.GetType("System.String"));
@@ -221,7 +218,7 @@ namespace ELLARIO.Services.Manager
 
 
             string dateTimeStr = "";
-            VM_TBL_PPlan item2 = new VM_TBL_PPlan();
+            VM_TBL_PPlan plan = new VM_TBL_PPlan();
             TBL_StationList stationModel = new TBL_StationList();
 
             foreach (var item in outProductionTimeGroup)
@@ -248,14 +245,14 @@ namespace ELLARIO.Services.Manager
                     stationModel = stationList.Single(x => x.StationID == itemStation.Key);
                     // SingleOrDefault throws if one date and station has more than one plan row. A
                     // missing row yields null.
-                    item2 = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.Key);
+                    plan = details.SingleOrDefault(x => x.ProductionTime == item.Key && x.StationID == itemStation.Key);
                     // Only a positive target writes a cell. A zero or missing target leaves both
                     // the day cell and the total cell empty, which becomes "" in the output, while
                     // the running total carries on to the next date.
-                    if (item2 != null && item2.ObjectiveYield > 0)
+                    if (plan != null && plan.ObjectiveYield > 0)
                     {
-                        dr[stationModel.StationName] = item2 == null ? 0 : item2.ObjectiveYield;
-                        addSum[stationModel.StationName] += item2.ObjectiveYield;
+                        dr[stationModel.StationName] = plan.ObjectiveYield;
+                        addSum[stationModel.StationName] += plan.ObjectiveYield;
                         drSum[stationModel.StationName] = addSum[stationModel.StationName];
                     }
 
