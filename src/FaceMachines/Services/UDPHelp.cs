@@ -68,7 +68,7 @@ namespace FaceMachines.Services
                     //实例化远程Ip和端口，用于接收第一个来访网络的数据报的Ip和端口
                     IPEndPoint remoteIpep = new IPEndPoint(IPAddress.Any, 0);
                     //创建一个远程网络端点，用于让SOCKET查找发送本次数据包的源端点（Ip:端口）的远程网络端点
-                    EndPoint Remote = (EndPoint)(remoteIpep);
+                    EndPoint Remote = remoteIpep;
                     byte[] data = new byte[256];
                     int len = socketRecv.ReceiveFrom(data, ref Remote);
                     string receStr = BitConverter.ToString(data, 0, len);

@@ -29,9 +29,6 @@ namespace FaceMachines.Services
                 //本地IP和端口
                 int port = 5930;
                 string ip = "127.0.0.1";
-                IPAddress ipAddress = IPAddress.Parse(ip);
-
-                IPEndPoint point = new IPEndPoint(ipAddress, port);
                 Socket serverSocket = new Socket(
                              AddressFamily.InterNetwork,
                              SocketType.Dgram,
@@ -40,24 +37,23 @@ namespace FaceMachines.Services
                 var hostaddr = Dns.GetHostEntry(ip);
                 foreach (IPAddress address in hostaddr.AddressList)
                 {
-                    if (address.AddressFamily.ToString() == "InterNetwork")
+                    if (address.AddressFamily == AddressFamily.InterNetwork)
                     {
-                        IPEndPoint host = new IPEndPoint(address, 5930);
+                        IPEndPoint host = new IPEndPoint(address, port);
                         serverSocket.Bind(host);
                         while (true)
                         {
                             //开始接收数据  
-                            Socket clientSocket = serverSocket;
                             IPEndPoint RemotePoint = new IPEndPoint(IPAddress.Any, 0);
-                            EndPoint Remote = (EndPoint)(RemotePoint);
+                            EndPoint Remote = RemotePoint;
                             byte[] data = new byte[256];
-                            int len = clientSocket.ReceiveFrom(data, ref Remote);
+                            int len = serverSocket.ReceiveFrom(data, ref Remote);
                             int devcode = BitConverter.ToInt32(data, 5);
                             DevManageHelp.UdpDevServiceHandle(devcode);
                             string receStr = BitConverter.ToString(data, 0, len);
                             byte[] backData = UdpMsgHandle_New(data, len, Remote);
                             //响应
-                            clientSocket.SendTo(backData, len, SocketFlags.None, Remote);
+                            serverSocket.SendTo(backData, len, SocketFlags.None, Remote);
                             Logs.WriteTimingUDPLog("UDP接收-IP:" + Remote + ",数据包:" + receStr);
                         }
                     }
@@ -93,7 +89,7 @@ namespace FaceMachines.Services
                 backData[0] = data[0];
                 backData[1] = data[1];
                 backData[2] = data[2];
-                backData[4] = Convert.ToByte(data[4].ToInt() + 160);
+                backData[4] = Convert.ToByte(data[4] + 160);
                 backData[5] = ipBytes[0];
                 backData[6] = ipBytes[1];
                 backData[7] = ipBytes[2];
