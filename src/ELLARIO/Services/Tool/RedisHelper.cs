@@ -82,7 +82,7 @@ namespace ELLARIO.Services.Tool
         /// RedisValue[] 转换成object[]
         /// </summary>
         /// <returns></returns>
-        private static List<T> ConvetList<T>(RedisValue[] values)
+        private static List<T> ConvertList<T>(RedisValue[] values)
         {
             List<T> result = new List<T>();
             if (typeof(T).Name.ToLower().Equals("string"))
@@ -265,14 +265,14 @@ namespace ELLARIO.Services.Tool
 
         public static void HashSetCompleteKey(string CompleteKey, IDictionary hashdic)
         {
-            var entrys = new List<HashEntry>();
+            var entries = new List<HashEntry>();
             foreach (var k in hashdic.Keys)
             {
                 // Each dictionary value is serialized on its own with the same string and JSON
                 // rule as single values.
-                entrys.Add(new HashEntry(k.ToSafeString(), ConvertJson(hashdic[k])));
+                entries.Add(new HashEntry(k.ToSafeString(), ConvertJson(hashdic[k])));
             }
-            Db.HashSet(CompleteKey, entrys.ToArray());
+            Db.HashSet(CompleteKey, entries.ToArray());
         }
 
         /// <summary>
@@ -324,7 +324,7 @@ namespace ELLARIO.Services.Tool
             // One round trip for all fields. The result has one entry per requested field, in
             // request order.
             var result = Db.HashGet(CompleteKey, rValues.ToArray());
-            return ConvetList<T>(result);
+            return ConvertList<T>(result);
         }
 
         /// <summary>
@@ -383,7 +383,7 @@ namespace ELLARIO.Services.Tool
         public static List<T> HashValuesCompleteKey<T>(string CompleteKey)
         {
             var result = Db.HashValues(CompleteKey);
-            return ConvetList<T>(result);
+            return ConvertList<T>(result);
         }
         #endregion
 
@@ -426,7 +426,7 @@ namespace ELLARIO.Services.Tool
         public static List<T> ListRangeCompleteKey<T>(string CompleteKey)
         {
             var result = Db.ListRange(CompleteKey);
-            return ConvetList<T>(result);
+            return ConvertList<T>(result);
         }
 
         /// <summary>
@@ -578,7 +578,7 @@ namespace ELLARIO.Services.Tool
             // order is cast to Order, where 0 is ascending and 1 is descending. The defaults 0 and
             // -1 cover every member from the first rank to the last.
             var result = Db.SortedSetRangeByRank(CompleteKey, start, stop, (Order)order);
-            return ConvetList<T>(result);
+            return ConvertList<T>(result);
         }
 
         /// <summary>
@@ -603,19 +603,19 @@ namespace ELLARIO.Services.Tool
         /// 删除
         /// </summary>
         /// <param name="key"></param>
-        /// <param name="memebr"></param>
-        public static bool SortedSetRemove(string key, object memebr)
+        /// <param name="member"></param>
+        public static bool SortedSetRemove(string key, object member)
         {
-            return SortedSetRemoveCompleteKey(AddSysCustomKey(key), memebr);
+            return SortedSetRemoveCompleteKey(AddSysCustomKey(key), member);
         }
 
         /// <summary>
         /// 【注意原生Key不加前缀】删除
         /// </summary>
         /// <param name="CompleteKey">完整的原生Key</param>
-        public static bool SortedSetRemoveCompleteKey(string CompleteKey, object memebr)
+        public static bool SortedSetRemoveCompleteKey(string CompleteKey, object member)
         {
-            return Db.SortedSetRemove(CompleteKey, ConvertJson(memebr));
+            return Db.SortedSetRemove(CompleteKey, ConvertJson(member));
         }
 
         /// <summary>
@@ -809,11 +809,10 @@ namespace ELLARIO.Services.Tool
                 // GetAllKey returned is deleted, the same as ClearAllKey.
                 if (item.StartsWith(AddSysCustomKey(key)))
                 {
-                    var k = item;
                     // If more than one endpoint reports the same key, it appears twice in the
                     // list. The second delete returns false, so the count stays per key actually
                     // removed.
-                    if (Db.KeyDelete(k))
+                    if (Db.KeyDelete(item))
                     {
                         count++;
                     }
@@ -831,8 +830,7 @@ namespace ELLARIO.Services.Tool
             var allkey = GetAllKey();
             foreach (var item in allkey)
             {
-                var k = item;
-                if (Db.KeyDelete(k))
+                if (Db.KeyDelete(item))
                 {
                     count++;
                 }
