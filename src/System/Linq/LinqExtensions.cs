@@ -32,7 +32,7 @@ namespace System.Linq
                 // The parameter name "c" is only a label. Every condition built below must share
                 // this one parameter instance to go into a single lambda.
                 ParameterExpression param = Expression.Parameter(typeof(TSource), "c");
-                Expression body = GetExpressoinBody(param, nameValues);
+                Expression body = GetExpressionBody(param, nameValues);
                 if (body != null)
                 {
                     // This lambda is a single expression tree, so the query provider can translate
@@ -47,7 +47,7 @@ namespace System.Linq
         /// <summary>
         /// 取得Expression字串
         /// </summary>
-        private static Expression GetExpressoinBody(ParameterExpression param, NameValueCollection nameValues)
+        private static Expression GetExpressionBody(ParameterExpression param, NameValueCollection nameValues)
         {
             List<Expression> body = new List<Expression>();
             if (nameValues.Count > 0)
@@ -333,9 +333,9 @@ namespace System.Linq
         /// 多欄位Like搜尋
         /// </summary>
         /// <param name="keyword">關鍵字</param>
-        /// <param name="keyfiled">欄位</param>
+        /// <param name="keyField">欄位</param>
         public static IQueryable<TSource> LikeQueryable<TSource>(this IQueryable<TSource> source,
-            string keyword, params string[] keyfiled)
+            string keyword, params string[] keyField)
         {
             try
             {
@@ -344,7 +344,7 @@ namespace System.Linq
                 Expression rightex = null;
 
                 List<Expression> ex = new List<Expression>();
-                foreach (string key in keyfiled)
+                foreach (string key in keyField)
                 {
                     // Paths start at a property of TSource, such as "Nickname.StudentNo", with no
                     // parameter prefix.
@@ -387,9 +387,9 @@ namespace System.Linq
         /// 多欄位Like搜尋 (選定物件中的欄位)
         /// </summary>
         /// <param name="keyword">關鍵字</param>
-        /// <param name="keyfiled">欄位</param>
+        /// <param name="keyField">欄位</param>
         public static IQueryable<TSource> LikeQueryable<TSource, TKey>(this IQueryable<TSource> source,
-            string keyword, string keyfiled, params Expression<Func<TSource, TKey>>[] keySelector)
+            string keyword, string keyField, params Expression<Func<TSource, TKey>>[] keySelector)
         {
             try
             {
@@ -406,9 +406,9 @@ namespace System.Linq
                     {
                         memberExpression = Expression.Property(memberExpression, keyArray[index]);
                     }
-                    // keyfiled is appended to each selected path. Selector c => c.Teacher with
-                    // keyfiled "Name" searches c.Teacher.Name.
-                    memberExpression = Expression.Property(memberExpression, keyfiled);
+                    // keyField is appended to each selected path. Selector c => c.Teacher with
+                    // keyField "Name" searches c.Teacher.Name.
+                    memberExpression = Expression.Property(memberExpression, keyField);
                     if (memberExpression.Type == typeof(string))
                     {
                         string likeKeyword = keyword.Trim('%');
@@ -442,16 +442,16 @@ namespace System.Linq
         /// 排序
         /// </summary>
         /// <param name="source">資料ORM</param>
-        /// <param name="keyfiled">參數key(Name,Nickname.StudentNo)</param>
+        /// <param name="keyField">參數key(Name,Nickname.StudentNo)</param>
         /// <param name="type">排序方向0為不排序,1為ASC,2為DESC</param>
         public static IQueryable<TSource> OrderByQueryable<TSource>
-            (this IQueryable<TSource> source, string keyfiled, int type)
+            (this IQueryable<TSource> source, string keyField, int type)
         {
             try
             {
                 if (type == 0) return source;//不排序
                 var param = Expression.Parameter(typeof(TSource), "c");
-                string[] keyArray = keyfiled.Split('.');
+                string[] keyArray = keyField.Split('.');
                 var memberExpression = Expression.Property(param, keyArray[0]);
                 for (int index = 1; index < keyArray.Count(); index++)
                 {
@@ -480,16 +480,16 @@ namespace System.Linq
         /// 排序
         /// </summary>
         /// <param name="source">資料ORM</param>
-        /// <param name="keyfiled">參數key(Name,Nickname.StudentNo)</param>
+        /// <param name="keyField">參數key(Name,Nickname.StudentNo)</param>
         /// <param name="type">排序方向0為不排序,1為ASC,2為DESC</param>
         public static IEnumerable<TSource> OrderByQueryable<TSource>
-            (this IEnumerable<TSource> source, string keyfiled, int type)
+            (this IEnumerable<TSource> source, string keyField, int type)
         {
             try
             {
                 if (type == 0) return source;//不排序
                 var param = Expression.Parameter(typeof(TSource), "c");
-                string[] keyArray = keyfiled.Split('.');
+                string[] keyArray = keyField.Split('.');
                 var memberExpression = Expression.Property(param, keyArray[0]);
                 for (int index = 1; index < keyArray.Count(); index++)
                 {

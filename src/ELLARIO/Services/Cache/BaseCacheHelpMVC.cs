@@ -14,11 +14,11 @@ namespace ELLARIO.Services.Cache
         /// </summary>
         /// <typeparam name="T">实体以及列表</typeparam>
         /// <param name="key">缓存的key</param>
-        /// <param name="setAcrion">查询数据的方法</param>
+        /// <param name="setAction">查询数据的方法</param>
         /// <param name="cacheTimeType">缓存时长的类型（例如分钟，小时。。）但是可传可不传</param>
         /// <param name="cacheTime">缓存时长</param>
         /// <returns></returns>
-        public static T GetCache<T>(string key, Func<T> setAcrion, CacheTimeType? cacheTimeType = null, int? cacheTime = null)
+        public static T GetCache<T>(string key, Func<T> setAction, CacheTimeType? cacheTimeType = null, int? cacheTime = null)
         {
             if (CacheExtensions.CheckCache(key))
             {
@@ -29,7 +29,7 @@ namespace ELLARIO.Services.Cache
                 // On a miss the loader runs on every call unless both cacheTimeType and cacheTime
                 // are given, because only then is the result stored. A null result is never
                 // stored, so it is loaded again next time.
-                var data = setAcrion();
+                var data = setAction();
                 if (data != null)
                 {
                     //再判断是否传进来的缓存类型和时长都不为空
@@ -45,14 +45,14 @@ namespace ELLARIO.Services.Cache
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="key"></param>
-        /// <param name="setAcrion"></param>
+        /// <param name="setAction"></param>
         /// <param name="cacheTimeType"></param>
         /// <param name="cacheTime"></param>
-        public static void SetCache<T>(string key, Func<T> setAcrion, CacheTimeType? cacheTimeType = null, int? cacheTime = null)
+        public static void SetCache<T>(string key, Func<T> setAction, CacheTimeType? cacheTimeType = null, int? cacheTime = null)
         {
             // When the loader returns null or no duration is given, the existing entry is left as
             // it was rather than removed.
-            var data = setAcrion();
+            var data = setAction();
             if (data != null)
             {
                 //再判断是否传进来的缓存类型和时长都不为空

@@ -17,10 +17,10 @@ namespace ELLARIO.Services.Cache
         /// </summary>
         /// <typeparam name="T">实体以及列表</typeparam>
         /// <param name="key">缓存的key</param>
-        /// <param name="setAcrion">查询数据的方法</param>
+        /// <param name="setAction">查询数据的方法</param>
         /// <param name="expiry">缓存时长，可传可不传</param>
         /// <returns></returns>
-        public static T GetCache<T>(string key, Func<T> setAcrion, TimeSpan? expiry = null)
+        public static T GetCache<T>(string key, Func<T> setAction, TimeSpan? expiry = null)
         {
             if (RedisHelper.CheckKey(key))
             {
@@ -30,7 +30,7 @@ namespace ELLARIO.Services.Cache
             {
                 // A null result is not written, so the loader runs again on each call until it
                 // returns a value. An empty list is not null and is cached.
-                var data = setAcrion();
+                var data = setAction();
                 if (data != null)
                 {
                     RedisHelper.StringSet(key, data, expiry);
@@ -43,12 +43,12 @@ namespace ELLARIO.Services.Cache
         /// 完全更新缓存
         /// </summary>
         /// <param name="key"></param>
-        /// <param name="setAcrion"></param>
+        /// <param name="setAction"></param>
         /// <param name="expiry"></param>
-        public static void SetCache<T>(string key, Func<T> setAcrion, TimeSpan? expiry = null)
+        public static void SetCache<T>(string key, Func<T> setAction, TimeSpan? expiry = null)
         {
             // A null result leaves the current entry unchanged; it does not clear it.
-            var data = setAcrion();
+            var data = setAction();
             if (data != null)
             {
                 RedisHelper.StringSet(key, data, expiry);
@@ -90,9 +90,9 @@ namespace ELLARIO.Services.Cache
         /// <typeparam name="T"></typeparam>
         /// <param name="key"></param>
         /// <param name="sid"></param>
-        /// <param name="setAcrion"></param>
+        /// <param name="setAction"></param>
         /// <returns></returns>
-        public static T GetHashCache<T>(string key, string sid, Func<T> setAcrion)
+        public static T GetHashCache<T>(string key, string sid, Func<T> setAction)
         {
             // The test is per field. The hash key may exist while this sid field does not, and
             // only the missing field is loaded and added.
@@ -102,7 +102,7 @@ namespace ELLARIO.Services.Cache
             }
             else
             {
-                var data = setAcrion();
+                var data = setAction();
                 if (data != null)
                 {
                     // Null is not stored, so a missing row is queried again on every call.

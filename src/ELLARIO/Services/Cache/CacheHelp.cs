@@ -127,7 +127,7 @@ namespace ELLARIO.Services.Cache
                 {
                     // ushort.Parse throws if DBPort is not a whole number from 0 to 65535. The
                     // exception leaves the key unset, so the next call tries again.
-                    var buiter = new MySqlConnectionStringBuilder()
+                    var builder = new MySqlConnectionStringBuilder()
                     {
                         Server = server,
                         Database = item.DatabaseName,
@@ -136,7 +136,7 @@ namespace ELLARIO.Services.Cache
                         Port = ushort.Parse(DBPort),
                         Pooling = true
                     };
-                    var cofinStr = buiter.ConnectionString;
+                    var cofinStr = builder.ConnectionString;
                     // ID carries DatabaseID so a connection string can be looked up by database.
                     models.Add(new DBCofinStrModel()
                     {
