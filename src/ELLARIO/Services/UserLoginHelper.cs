@@ -67,8 +67,7 @@ namespace ELLARIO.Services
         /// </summary>
         public static TBL_UTS_Manage_User CurrentUser()
         {
-            TBL_UTS_Manage_User user = null;
-            user = HttpContext.Current.Session[CookieName_User] as TBL_UTS_Manage_User;
+            TBL_UTS_Manage_User user = HttpContext.Current.Session[CookieName_User] as TBL_UTS_Manage_User;
             if (user != null) return user;
             if (HttpContext.Current.Request.Cookies[CookieName_User] != null && HttpContext.Current.Request.Cookies[CookieName_Token]!=null)
             {
@@ -88,8 +87,7 @@ namespace ELLARIO.Services
         }
         public static TBL_UTS_Manage_User CurrentUserAsync(System.Web.HttpContext context)
         {
-            TBL_UTS_Manage_User user = null;
-            user = context.Session[CookieName_User] as TBL_UTS_Manage_User;
+            TBL_UTS_Manage_User user = context.Session[CookieName_User] as TBL_UTS_Manage_User;
             if (user != null) return user;
             if (context.Request.Cookies[CookieName_User] != null && context.Request.Cookies[CookieName_Token] != null)
             {

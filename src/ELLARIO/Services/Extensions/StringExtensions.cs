@@ -237,7 +237,6 @@ namespace ELLARIO.Services.Extensions
         {
             string outStr = "";
             Encoding gb = Encoding.GetEncoding("GB2312");
-            Encoding unicode = Encoding.Unicode;
             byte[] gb_bytes = gb.GetBytes(str);//转换前的gb2312的字节码数组
             for (int i = 0; i < gb_bytes.Length; i++)
             {
@@ -322,7 +321,6 @@ namespace ELLARIO.Services.Extensions
         public static string[] EncodeShortString(this string str, Enums.ShortStringVersion version)
         {
             const string convertStr = "abcdefghijklmnopqrstuvwxyz0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            int convertStrLen = convertStr.Length;
             string md5Str = GetMD5Code(str);
             var list = new string[4];
             var enumMemberInfo = typeof(Enums.ShortStringVersion).GetField(version.ToString());

@@ -128,8 +128,7 @@ namespace ELLARIO.Services.Manager
         }
         public static string GerOnUserCofin()
         {
-            string cofinStr = "";
-            cofinStr = GerOnUserDBCofinStr()?.CofinStr;
+            string cofinStr = GerOnUserDBCofinStr()?.CofinStr;
             if (!string.IsNullOrEmpty(cofinStr))
             {
                 return cofinStr;
@@ -141,8 +140,7 @@ namespace ELLARIO.Services.Manager
         }
         public static string GerOnUserCofin(HttpContext context)
         {
-            string cofinStr = "";
-            cofinStr = GerOnUserDBCofinStr(context)?.CofinStr;
+            string cofinStr = GerOnUserDBCofinStr(context)?.CofinStr;
             if (!string.IsNullOrEmpty(cofinStr))
             {
                 return cofinStr;
