@@ -291,7 +291,7 @@ namespace System.Linq
                     // parameter. A selector body that is not a plain member chain breaks this, and
                     // the catch below then returns the source unfiltered.
                     string[] keyArray = selector.Body.ToString().Split('.');
-                    var memberExpression = (MemberExpression)Expression.Property(param, keyArray[1]);
+                    var memberExpression = Expression.Property(param, keyArray[1]);
                     for (int index = 2; index < keyArray.Count(); index++)
                     {
                         memberExpression = Expression.Property(memberExpression, keyArray[index]);
@@ -349,7 +349,7 @@ namespace System.Linq
                     // Paths start at a property of TSource, such as "Nickname.StudentNo", with no
                     // parameter prefix.
                     string[] keyArray = key.Split('.');
-                    var memberExpression = (MemberExpression)Expression.Property(param, keyArray[0]);
+                    var memberExpression = Expression.Property(param, keyArray[0]);
                     for (int index = 1; index < keyArray.Count(); index++)
                     {
                         memberExpression = Expression.Property(memberExpression, keyArray[index]);
@@ -401,7 +401,7 @@ namespace System.Linq
                 foreach (Expression<Func<TSource, TKey>> selector in keySelector)
                 {
                     string[] keyArray = selector.Body.ToString().Split('.');
-                    var memberExpression = (MemberExpression)Expression.Property(param, keyArray[1]);
+                    var memberExpression = Expression.Property(param, keyArray[1]);
                     for (int index = 2; index < keyArray.Count(); index++)
                     {
                         memberExpression = Expression.Property(memberExpression, keyArray[index]);
