@@ -273,8 +273,8 @@ namespace ELLARIO.Services.DBUtility.Custom
         {
             if (dt.Rows.Count > 0)
             {
-                TEntity entitys = new TEntity();
-                PropertyInfo[] propertyinfos = entitys.GetType().GetProperties();
+                TEntity entity = new TEntity();
+                PropertyInfo[] propertyinfos = entity.GetType().GetProperties();
                 foreach (PropertyInfo propertyinfo in propertyinfos)
                 {
                     if (dt.Columns.Contains(propertyinfo.Name))
@@ -287,34 +287,34 @@ namespace ELLARIO.Services.DBUtility.Custom
                             switch (propertyinfo.PropertyType.FullName)
                             {
                                 case "System.Decimal":
-                                    propertyinfo.SetValue(entitys, decimal.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, decimal.Parse(value.ToString()), null);
                                     break;
                                 case "System.String":
-                                    propertyinfo.SetValue(entitys, value.ToString(), null);
+                                    propertyinfo.SetValue(entity, value.ToString(), null);
                                     break;
                                 case "System.Single":
-                                    propertyinfo.SetValue(entitys, float.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, float.Parse(value.ToString()), null);
                                     break;
                                 case "System.Double":
-                                    propertyinfo.SetValue(entitys, double.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, double.Parse(value.ToString()), null);
                                     break;
                                 case "System.Int32":
-                                    propertyinfo.SetValue(entitys, int.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, int.Parse(value.ToString()), null);
                                     break;
                                 case "System.DateTime":
-                                    propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
+                                    propertyinfo.SetValue(entity, Convert.ToBoolean(value), null);
                                     break;
                                 default:
-                                    propertyinfo.SetValue(entitys, value, null);
+                                    propertyinfo.SetValue(entity, value, null);
                                     break;
                             }
                         }
                     }
                 }
-                return entitys;
+                return entity;
             }
             else {
                 return null;
@@ -329,8 +329,8 @@ namespace ELLARIO.Services.DBUtility.Custom
             List<TEntity> entitylist = new List<TEntity>();
             foreach (DataRow dr in dt.Rows)
             {
-                TEntity entitys = new TEntity();
-                PropertyInfo[] propertyinfos = entitys.GetType().GetProperties();      //获取那些值
+                TEntity entity = new TEntity();
+                PropertyInfo[] propertyinfos = entity.GetType().GetProperties();      //获取那些值
                 foreach (PropertyInfo propertyinfo in propertyinfos)
                 {
                     if (dt.Columns.Contains(propertyinfo.Name))
@@ -343,34 +343,34 @@ namespace ELLARIO.Services.DBUtility.Custom
                             switch (propertyinfo.PropertyType.FullName)
                             {
                                 case "System.Decimal":
-                                    propertyinfo.SetValue(entitys, decimal.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, decimal.Parse(value.ToString()), null);
                                     break;
                                 case "System.String":
-                                    propertyinfo.SetValue(entitys, value.ToString(), null);
+                                    propertyinfo.SetValue(entity, value.ToString(), null);
                                     break;
                                 case "System.Single":
-                                    propertyinfo.SetValue(entitys, float.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, float.Parse(value.ToString()), null);
                                     break;
                                 case "System.Double":
-                                    propertyinfo.SetValue(entitys, double.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, double.Parse(value.ToString()), null);
                                     break;
                                 case "System.Int32":
-                                    propertyinfo.SetValue(entitys, int.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, int.Parse(value.ToString()), null);
                                     break;
                                 case "System.DateTime":
-                                    propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
+                                    propertyinfo.SetValue(entity, Convert.ToBoolean(value), null);
                                     break;
                                 default:
-                                    propertyinfo.SetValue(entitys, value, null);
+                                    propertyinfo.SetValue(entity, value, null);
                                     break;
                             }
                         }
                     }
                 }
-                entitylist.Add(entitys);       //集合数据增加实体。
+                entitylist.Add(entity);       //集合数据增加实体。
             }
             return entitylist;
         }
@@ -380,8 +380,8 @@ namespace ELLARIO.Services.DBUtility.Custom
             List<TEntity> entitylist = new List<TEntity>();
             foreach (DataRow dr in dt.Rows)
             {
-                TEntity entitys = new TEntity();
-                PropertyInfo[] propertyinfos = entitys.GetType().GetProperties();      //获取那些值
+                TEntity entity = new TEntity();
+                PropertyInfo[] propertyinfos = entity.GetType().GetProperties();      //获取那些值
                 foreach (PropertyInfo propertyinfo in propertyinfos)
                 {
                     if (dt.Columns.Contains(propertyinfo.Name))
@@ -394,35 +394,35 @@ namespace ELLARIO.Services.DBUtility.Custom
                             switch (propertyinfo.PropertyType.FullName)
                             {
                                 case "System.Decimal":
-                                    propertyinfo.SetValue(entitys, decimal.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, decimal.Parse(value.ToString()), null);
                                     break;
                                 case "System.String":
-                                    propertyinfo.SetValue(entitys, value.ToString(), null);
+                                    propertyinfo.SetValue(entity, value.ToString(), null);
                                     break;
                                 case "System.Single":
-                                    propertyinfo.SetValue(entitys, float.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, float.Parse(value.ToString()), null);
                                     break;
                                 case "System.Double":
-                                    propertyinfo.SetValue(entitys, double.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, double.Parse(value.ToString()), null);
                                     break;
                                 case "System.Int32":
-                                    propertyinfo.SetValue(entitys, int.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, int.Parse(value.ToString()), null);
                                     break;
                                 case "System.DateTime":
-                                    propertyinfo.SetValue(entitys, DateTime.Parse(value.ToString()), null);
+                                    propertyinfo.SetValue(entity, DateTime.Parse(value.ToString()), null);
                                     break;
                                 case "System.Boolean":
-                                    propertyinfo.SetValue(entitys, Convert.ToBoolean(value), null);
+                                    propertyinfo.SetValue(entity, Convert.ToBoolean(value), null);
                                     break;
 
                                 default:
-                                    propertyinfo.SetValue(entitys, value, null);
+                                    propertyinfo.SetValue(entity, value, null);
                                     break;
                             }
                         }
                     }
                 }
-                entitylist.Add(entitys);       //集合数据增加实体。
+                entitylist.Add(entity);       //集合数据增加实体。
             }
             return entitylist;
         }
