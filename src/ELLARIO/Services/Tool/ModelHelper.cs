@@ -14,8 +14,8 @@ namespace ELLARIO.Services.Tool
         public static string GetModelPropertyName<T>() where T : class, new()
         {
             string Columns = "";
-            var TypeName = new T();
-            PropertyInfo[] t = TypeName.GetType().GetProperties();
+            var model = new T();
+            PropertyInfo[] t = model.GetType().GetProperties();
             foreach (PropertyInfo p in t)
             {
                 var name = p.Name;
