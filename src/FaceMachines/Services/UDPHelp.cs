@@ -27,7 +27,7 @@ namespace FaceMachines.Services
            
             IPGlobalProperties ipProperties = IPGlobalProperties.GetIPGlobalProperties();
             //获取系统中活动的UDP监听器
-            int existPort = ipProperties.GetActiveUdpListeners().Where(x => x.Port == 5920).Count();
+            int existPort = ipProperties.GetActiveUdpListeners().Where(x => x.Port == localIpep.Port).Count();
             if (existPort == 0)
             {
                 socketRecv = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
