@@ -95,7 +95,7 @@ namespace ELLARIO.Services.Manager
                 StringBuilder strSql = new StringBuilder();
                 ResponseDataquerySearch qaResponseDataquery = new ResponseDataquerySearch();
                 List<DataQuerySearch> DataQuerySearchList = new List<DataQuerySearch>();
-                List<DataQuerySearch> orderListHave = new List<DataQuerySearch>();
+                List<DataQuerySearch> testLogList = new List<DataQuerySearch>();
                 List<TBL_Station> Allstationlist = cacheUserStation.Where(x => x.ProjectID == reqModel.ProjectID).
                     OrderBy(o => o.ArtworkOrder).Select(s => new TBL_Station
                     {
@@ -165,7 +165,7 @@ namespace ELLARIO.Services.Manager
                             DataQuerySearchList = dal.DataRowToModels(ds.Tables[0]);
                             foreach (DataQuerySearch item in DataQuerySearchList)
                             {
-                                orderListHave.Add(new DataQuerySearch
+                                testLogList.Add(new DataQuerySearch
                                 {
                                     ID = item.ID,
                                     StartTime = item.StartTime == null ? "" : item.StartTime,
@@ -185,7 +185,7 @@ namespace ELLARIO.Services.Manager
                     }
                 }
                 qaResponseDataquery.ProductNumbers = number;
-                qaResponseDataquery.DataQuerySearchList = orderListHave;
+                qaResponseDataquery.DataQuerySearchList = testLogList;
                 returnResult.Data = qaResponseDataquery;
                 returnResult.Status = 200;
             }
